@@ -9,6 +9,13 @@ namespace webpay.Controllers
     [ApiController]
     public class PayslipsController : ControllerBase
     {
+        private readonly IConfiguration _configuration;
+
+        public PayslipsController(IConfiguration configuration)
+        {
+            _configuration = configuration;
+        }
+
          [HttpGet]
         public IActionResult GetAllPayslips()
         {
@@ -22,7 +29,7 @@ namespace webpay.Controllers
             int year,
             int month)
         {
-            using var connection = new SqlConnection("Data Source=db.example;Initial Catalog=PayrollDb;User ID=<db-user>;Password=<db-password>;Language=English;");
+            using var connection = new SqlConnection(_configuration.GetConnectionString("PayrollDb"));
 
             await connection.OpenAsync();
 
