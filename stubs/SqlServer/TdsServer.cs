@@ -1,6 +1,4 @@
-// SQL Server stand-in, not SQL Server: a loopback TDS server that answers System.Data.SqlClient
-// from an in-memory SQLite database, with only what webpay's calls need (login, SQL batch, sp_executesql).
-using System.Globalization;
+// SQL Server stand-in: a loopback TDS server answering System.Data.SqlClient from in-memory SQLite.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -12,16 +10,14 @@ namespace SqlServerStub
     {
         private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
-        // Usage: [port] [sql files...]
+        // Usage: [port [sql files...]]
         public static void Main(string[] args)
         {
-            var hasPort = args.Length > 0 && int.TryParse(args[0], out _);
-            var port = Start(hasPort ? int.Parse(args[0]) : 1433, args[(hasPort ? 1 : 0)..]);
-            Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}");
+            Console.WriteLine($"Listening on 127.0.0.1:{Start(args.Length > 0 ? int.Parse(args[0]) : 1433, args.Skip(1).ToArray())}");
             Thread.Sleep(Timeout.Infinite);
         }
 
-        // Runs the SQL files into a new database and serves it on 127.0.0.1; returns the port (0 takes a free one).
+        // Returns the port (0 takes a free one).
         public static int Start(int port, params string[] sqlFiles)
         {
             var db = new SqliteConnection("Data Source=:memory:");
@@ -58,12 +54,8 @@ namespace SqlServerStub
                 {
                     writer.Write(new byte[] { 0xE3, 8, 0, 7, 5 });
                     writer.Write(Collation);
-                    writer.Write((byte)0);
-                    var program = Encoding.Unicode.GetBytes("SqlServerStub");
-                    writer.Write((byte)0xAD);
-                    writer.Write((ushort)(program.Length + 10));
-                    writer.Write(new byte[] { 1, 0x74, 0, 0, 4, (byte)(program.Length / 2) });
-                    writer.Write(program);
+                    writer.Write(new byte[] { 0, 0xAD, 18, 0, 1, 0x74, 0, 0, 4, 4 });
+                    writer.Write(Encoding.Unicode.GetBytes("Stub"));
                     writer.Write(new byte[] { 16, 0, 0, 0 });
                     WriteDone(writer, 0);
                 }
@@ -75,62 +67,52 @@ namespace SqlServerStub
                 else if (type == 0x03) // RPC sp_executesql: statement, declarations, then the values
                 {
                     var values = ReadParameters(message, BitConverter.ToInt32(message, 0) + 6);
-                    Query(writer, db, (string)values[0].Value!, values.Skip(2).ToList());
+                    Query(writer, db, (string)values[0].Value, values.Skip(2).ToList());
                 }
-                else
-                    WriteDone(writer, 0);
                 WriteMessage(stream, reply.ToArray());
             }
         }
 
-        private static List<KeyValuePair<string, object?>> ReadParameters(byte[] message, int at)
+        private static List<KeyValuePair<string, object>> ReadParameters(byte[] message, int at)
         {
-            var parameters = new List<KeyValuePair<string, object?>>();
+            var parameters = new List<KeyValuePair<string, object>>();
             while (at < message.Length)
             {
                 var name = Encoding.Unicode.GetString(message, at + 1, message[at] * 2);
                 at += 1 + message[at] * 2 + 1;
                 var type = message[at++];
-                object? value;
-                if (type == 0xE7) // NVARCHAR: max length, collation, length (0xFFFF for null), UTF-16
+                object value;
+                if (type == 0xE7) // NVARCHAR: max length, collation, byte length, UTF-16
                 {
                     int length = BitConverter.ToUInt16(message, at + 7);
-                    at += 9;
-                    value = length == 0xFFFF ? null : Encoding.Unicode.GetString(message, at, length);
-                    at += length == 0xFFFF ? 0 : length;
+                    value = Encoding.Unicode.GetString(message, at + 9, length);
+                    at += 9 + length;
                 }
-                else if (type == 0x26) // INTN: max length, length, little-endian int
+                else // INTN 0x26: max length, length, little-endian int
                 {
-                    int length = message[at + 1];
-                    at += 2;
-                    value = length == 0 ? null : BitConverter.ToInt32(message, at);
-                    at += length;
+                    value = BitConverter.ToInt32(message, at + 2);
+                    at += 2 + message[at + 1];
                 }
-                else
-                    throw new NotSupportedException($"TDS type 0x{type:X2}");
                 parameters.Add(new(name, value));
             }
             return parameters;
         }
 
-        // Runs the SQL on SQLite and writes the result as NVARCHAR columns: COLMETADATA, ROWs, DONE.
-        private static void Query(BinaryWriter writer, SqliteConnection db, string sql, List<KeyValuePair<string, object?>> parameters)
+        // Writes the result as NVARCHAR columns: COLMETADATA, ROWs, DONE.
+        private static void Query(BinaryWriter writer, SqliteConnection db, string sql, List<KeyValuePair<string, object>> parameters)
         {
             lock (db)
             {
                 using var command = db.CreateCommand();
                 command.CommandText = sql;
                 foreach (var (name, value) in parameters)
-                    command.Parameters.AddWithValue(name, value ?? DBNull.Value);
+                    command.Parameters.AddWithValue(name, value);
                 using var reader = command.ExecuteReader();
                 writer.Write((byte)0x81);
                 writer.Write((ushort)reader.FieldCount);
                 for (var i = 0; i < reader.FieldCount; i++)
                 {
-                    writer.Write(0);
-                    writer.Write((ushort)1);
-                    writer.Write((byte)0xE7);
-                    writer.Write((ushort)8000);
+                    writer.Write(new byte[] { 0, 0, 0, 0, 1, 0, 0xE7, 0x40, 0x1F });
                     writer.Write(Collation);
                     writer.Write((byte)reader.GetName(i).Length);
                     writer.Write(Encoding.Unicode.GetBytes(reader.GetName(i)));
@@ -147,7 +129,7 @@ namespace SqlServerStub
                             writer.Write((ushort)0xFFFF);
                             continue;
                         }
-                        var text = Encoding.Unicode.GetBytes(Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture)!);
+                        var text = Encoding.Unicode.GetBytes(reader.GetString(i));
                         writer.Write((ushort)text.Length);
                         writer.Write(text);
                     }
@@ -158,13 +140,11 @@ namespace SqlServerStub
 
         private static void WriteDone(BinaryWriter writer, long rows)
         {
-            writer.Write((byte)0xFD);
-            writer.Write((ushort)0x10);
-            writer.Write((ushort)0xC1);
+            writer.Write(new byte[] { 0xFD, 0x10, 0, 0xC1, 0 });
             writer.Write(rows);
         }
 
-        private static byte[]? ReadMessage(Stream stream, out byte type)
+        private static byte[] ReadMessage(Stream stream, out byte type)
         {
             var message = new MemoryStream();
             var header = new byte[8];
