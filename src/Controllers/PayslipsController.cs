@@ -58,9 +58,7 @@ namespace webpay.Controllers
 
             if (await reader.ReadAsync())
             {
-                var payslip = ReadPayslip(reader);
-
-                return Ok(payslip);
+                return Ok(ReadPayslip(reader));
             }
             else
             {
